@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Media;
 using System.Collections.Generic;
 
 namespace HDViewSL
