@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml.Linq;
 using System.Windows;
@@ -179,8 +180,7 @@ namespace HDViewSL
             imageSet.Height = ParseIntAttribute(imageSetElement, "height", 0);
             // Projection names match case-insensitively.
             imageSet.Projection = ParseEnumAttribute<HDViewProjection>(imageSetElement, "projection");
-            // double.Parse uses the current culture, so the decimal separator depends on the
-            // locale.
+            // Decimals are read with the invariant culture, so the separator is always a dot.
             imageSet.ThetaMin = ParseDoubleAttribute(imageSetElement, "thetaMin");
             imageSet.ThetaMax = ParseDoubleAttribute(imageSetElement, "thetaMax");
             imageSet.PhiMin = ParseDoubleAttribute(imageSetElement, "phiMin");
@@ -244,7 +244,7 @@ namespace HDViewSL
         private static double ParseDoubleAttribute(XElement element, string attributeName)
         {
             var attribute = element.Attribute(attributeName);
-            return attribute == null ? 0.0 : double.Parse(attribute.Value);
+            return attribute == null ? 0.0 : double.Parse(attribute.Value, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -260,9 +260,9 @@ namespace HDViewSL
             }
             // Only spaces separate the values, and repeated spaces are ignored.
             var parts = attribute.Value.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            value1 = parts.Length > 0 ? double.Parse(parts[0]) : 0.0;
-            value2 = parts.Length > 1 ? double.Parse(parts[1]) : 0.0;
-            value3 = parts.Length > 2 ? double.Parse(parts[2]) : 0.0;
+            value1 = parts.Length > 0 ? double.Parse(parts[0], CultureInfo.InvariantCulture) : 0.0;
+            value2 = parts.Length > 1 ? double.Parse(parts[1], CultureInfo.InvariantCulture) : 0.0;
+            value3 = parts.Length > 2 ? double.Parse(parts[2], CultureInfo.InvariantCulture) : 0.0;
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace HDViewSL.Tests
@@ -24,6 +26,19 @@ namespace HDViewSL.Tests
                 imageSet.Roll, imageSet.Pitch, imageSet.Yaw, imageSet.MaxZoom, imageSet.MaxFOV });
             Assert.Equal(new[] { 510, 254, 1 }, new[] { imageSet.TileWidth, imageSet.TileHeight, imageSet.TileOverlap });
             Assert.False(imageSet.IsUriAbsolute);
+
+            // Image set files write decimals with a dot, whatever the reader's locale.
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                imageSet = HDViewImageSet.Parse("<imageset url=\"a.jpg\" thetaMin=\"-180.5\" rollPitchYaw=\"0.25 1 2\"/>", Base);
+                Assert.Equal(new[] { -180.5, 0.25 }, new[] { imageSet.ThetaMin, imageSet.Roll });
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Theory]
